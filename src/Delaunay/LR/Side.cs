@@ -1,0 +1,10 @@
+namespace Delaunay.LR {
+  /// <summary>
+  /// A two-valued side marker with no neutral value.
+  /// </summary>
+  public enum Side
+  {
+    LEFT,
+    RIGHT
+  }
+}
