@@ -286,7 +286,7 @@ public class GameController : MonoBehaviour {
             lastY += height;
             // Each level's bricks are placed one xOffset further right. Level 3 sits at x = 20,
             // which matches the camera move to xOffset * (currentLevel - 1) in levelClear.
-            clone = (GameObject)Instantiate(toInstantiate, new Vector3((numBricks - 1) * xOffset, lastBrickY + lastY, 0), new Quaternion());
+            clone = Instantiate(toInstantiate, new Vector3((numBricks - 1) * xOffset, lastBrickY + lastY, 0), new Quaternion());
             brickList.Add(clone);
         }
     }
@@ -551,8 +551,8 @@ public class GameController : MonoBehaviour {
 
     private void calcMinMaxLines(bool set = false) {
         //Lowest line
-        float lowest = (float)System.Math.Min(3 - minSpread, -2.96f + lineUPratio * brickList.Count + lineNarrowRatio * brickList.Count);
-        float highest = (float)System.Math.Min(3, -2.96f + initialSpread + lineUPratio * brickList.Count);
+        float lowest = System.Math.Min(3 - minSpread, -2.96f + lineUPratio * brickList.Count + lineNarrowRatio * brickList.Count);
+        float highest = System.Math.Min(3, -2.96f + initialSpread + lineUPratio * brickList.Count);
         // Keep at least minSpread between the lines. The first check raises highest, and the
         // second check can then lower lowest if highest was clamped.
         if (highest < lowest + minSpread) {
@@ -564,7 +564,7 @@ public class GameController : MonoBehaviour {
         if (isTapTap()) {
             // Tap mode replaces lowest after the spread checks, so this value is not bound by
             // highest. It only matters for the weak-or-right test against minLine.
-            lowest = (float)System.Math.Min(3 - minSpread, -2.96f + tapUpBase + tapUpRatio * brickList.Count);
+            lowest = System.Math.Min(3 - minSpread, -2.96f + tapUpBase + tapUpRatio * brickList.Count);
         }
         float middle = (highest + lowest) / 2;
 
