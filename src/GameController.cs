@@ -181,8 +181,7 @@ public class GameController : MonoBehaviour {
 
     private void setGameInfo() {
         GameData gameData = GameDataManager.instance.data[(int)gameType];
-        string s = gameData.gameName;
-        Debug.Log(s);
+        Debug.Log(gameData.gameName);
     }
 
     IEnumerator CountDown(int count) {
@@ -256,9 +255,7 @@ public class GameController : MonoBehaviour {
         curBreakSprite = BlockTypes.instance.noBricks[index].prefab.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite;
         particles.GetComponentsInChildren<ParticleSystem>()[0].textureSheetAnimation.SetSprite(0, curBreakSprite);
         particles.GetComponentsInChildren<ParticleSystem>()[1].textureSheetAnimation.SetSprite(0, curBreakSprite);
-        // The chained assignment sets tapUpRatio to tapUpBase first, but the next line replaces it
-        // with the block's tapUpRatio, so only tapUpBase keeps the base value.
-        tapUpBase = tapUpRatio = BlockTypes.instance.blocks[index].tapUpBase;
+        tapUpBase = BlockTypes.instance.blocks[index].tapUpBase;
         tapUpRatio = BlockTypes.instance.blocks[index].tapUpRatio;
         tapDownRatio = BlockTypes.instance.blocks[index].tapDownRatio;
         for (int i = 0; i < numBricks; i++) {
@@ -539,7 +536,6 @@ public class GameController : MonoBehaviour {
                     img = hands.transform.GetChild(i).GetComponent<Image>();
                     img.DOFade(1, 0.5f);
                 }
-                Image imgTemp = hands.transform.GetChild(0).GetComponent<Image>();
             }
         }).OnComplete(delegate {
             // Once the camera has arrived, move the lines to fit the new stack and hide the line
@@ -674,8 +670,7 @@ public class GameController : MonoBehaviour {
     }
 
     public void onPlayerCollision(GameObject brick) {
-        string brickName = brick.name;
-        SoundMananger.instance.Play(brickName, 1f, true);
+        SoundMananger.instance.Play(brick.name, 1f, true);
         player.transform.DOPause();
         // Pause the player for hitDelay on each brick so stronger punches pass through faster. The
         // delay comes from the last punch result.
