@@ -205,19 +205,19 @@ public class GameController : MonoBehaviour {
         }
     }
 
-    private Sequence doAnimation(MovementRotines routine, Sequence anim) {
+    private Sequence doAnimation(MovementRotines routines, Sequence anim) {
         player.transform.position = new Vector3(player.transform.position.x, MovementRotine.initPos, player.transform.position.z);
-        List<Sequence> animations = routine.animations;
+        List<Sequence> animations = routines.animations;
         // The routine is chosen at random and redrawn by recursion until its min/max level fits
         // totalLevel, where -1 means no bound. If no routine fits, the recursion never ends and
         // overflows the stack.
         int index = UnityEngine.Random.Range(0, animations.Count);
-        MovementRotine rotine = routine.rotines[index];
+        MovementRotine rotine = routines.rotines[index];
         Debug.Log(totalLevel + " / " + rotine.minLevel + " / " + rotine.maxLevel);
         if ((totalLevel >= rotine.minLevel || rotine.minLevel == -1) && (totalLevel <= rotine.maxLevel || rotine.maxLevel == -1)) {
             //The animation was okay for this level!
-            if (routine.testRoutine != -1) {
-                index = routine.testRoutine;
+            if (routines.testRoutine != -1) {
+                index = routines.testRoutine;
             }
             anim = animations[index];
             // Rewind before Play so a reused sequence starts from its first frame and not from
@@ -232,7 +232,7 @@ public class GameController : MonoBehaviour {
             return anim;
         } else {
             //This animation was not okay, so recall this function again!
-            return doAnimation(routine, anim);
+            return doAnimation(routines, anim);
         }
     }
 
